@@ -1,0 +1,40 @@
+using AddinBase.Api;
+using AddinBase.UI;
+using pfcls;
+using System;
+
+namespace CreoAddin.UI
+{
+    /// <summary>
+    /// Access listener attached to the upload button. It also implements the generic action
+    /// listener so AddActionListener accepts it.
+    /// </summary>
+    public class CheckAccess : ICIPClientObject, IpfcUICommandAccessListener, IpfcActionListener
+    {
+        IpfcBaseSession sesion;
+        String commandName;
+        Auth auth;
+
+        public CheckAccess(IpfcSession sesion, String commandName, Auth auth)
+        {
+            this.sesion = (IpfcBaseSession)sesion;
+            this.commandName = commandName;
+            this.auth = auth;
+        }
+
+        public string GetClientInterfaceName()
+        {
+            AddinBase.Utils.Log("CheckAccess.GetClientInterfaceName");
+            return "IpfcUICommandAccessListener";
+        }
+
+        /// <summary>
+        /// Returns zero for every call, so the button's availability never depends on login state
+        /// or the open model.
+        /// </summary>
+        public int OnCommandAccess(bool allowErrorMessages)
+        {
+            return 0;
+        }
+    }
+}
