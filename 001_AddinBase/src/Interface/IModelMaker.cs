@@ -1,5 +1,4 @@
 using AddinBase.Model;
-using AddinBase.Model.Cinf;
 using System;
 
 namespace AddinBase.Interface

@@ -1,6 +1,6 @@
 using AddinBase;
 using AddinBase.Api;
-using AddinBase.Models;
+using AddinBase.Model;
 using pfcls;
 using System;
 
@@ -28,7 +28,7 @@ namespace CreoAddin
 
         protected override void OpenUrl(string url)
         {
-            System.Diagnostics.Process.Start(url);
+            Utils.OpenUrl(url);
         }
 
         protected override void PutLoginData(string data)
