@@ -14,7 +14,7 @@ namespace CreoAddin
         /// GetTempPath ends with a separator, so plain concatenation gives a valid path. Every
         /// upload overwrites this same file.
         /// </summary>
-        public static String TempUploadFileNname = TempUploadFolder + "creo.stp";
+        public static String TempUploadFileName = TempUploadFolder + "creo.stp";
 
         private static String TextMessageFilesDir = Utils.AssemblyDirectory + "\\Launcher\\text";
 

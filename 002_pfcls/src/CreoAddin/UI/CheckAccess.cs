@@ -11,13 +11,13 @@ namespace CreoAddin.UI
     /// </summary>
     public class CheckAccess : ICIPClientObject, IpfcUICommandAccessListener, IpfcActionListener
     {
-        IpfcBaseSession sesion;
+        IpfcBaseSession session;
         String commandName;
         Auth auth;
 
-        public CheckAccess(IpfcSession sesion, String commandName, Auth auth)
+        public CheckAccess(IpfcSession session, String commandName, Auth auth)
         {
-            this.sesion = (IpfcBaseSession)sesion;
+            this.session = (IpfcBaseSession)session;
             this.commandName = commandName;
             this.auth = auth;
         }

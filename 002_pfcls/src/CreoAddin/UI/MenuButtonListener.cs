@@ -73,7 +73,7 @@ OnCommand()
                         Directory.CreateDirectory(Program.TempUploadFolder);
                     }
 
-                    model.Export(Program.TempUploadFileNname, exportInstructions);
+                    model.Export(Program.TempUploadFileName, exportInstructions);
 
                     // Used when the model has no file name, for example one never saved.
                     String modelFileName = "creo.asm";
@@ -84,7 +84,7 @@ OnCommand()
 
                     // Passes a progress callback, so the dialog updates while the file is being
                     // sent.
-                    var resp = Api.instance.PostAssemblyFile(token, Program.TempUploadFileNname, progressDlg.SetProgress, modelFileName);
+                    var resp = Api.instance.PostAssemblyFile(token, Program.TempUploadFileName, progressDlg.SetProgress, modelFileName);
 
                     if (resp == null || String.IsNullOrEmpty(resp.viewerUrl))
                     {

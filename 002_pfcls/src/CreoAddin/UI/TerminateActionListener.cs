@@ -5,23 +5,23 @@ namespace CreoAddin.UI
 {
     /// <summary>
     /// Notified when the asynchronous connection terminates. It only records the event, and no code
-    /// shown here reads IsTermanate.
+    /// shown here reads IsTerminated.
     /// </summary>
     public class TerminateActionListener : IpfcAsyncActionListener, ICIPClientObject, IpfcActionListener
     {
-        bool isTermate = false;
+        bool isTerminated = false;
 
         public void OnTerminate([System.Runtime.InteropServices.In] int _Status)
         {
             Utils.Log("TerminateActionListener.OnTerminate");
-            isTermate = true; 
+            isTerminated = true; 
         }
 
-        public bool IsTermanate
+        public bool IsTerminated
         {
             get
             {
-                return isTermate;
+                return isTerminated;
             }
         }
 
