@@ -112,7 +112,7 @@ namespace AddinBase.Api
             timer = new System.Threading.Timer(
                     new TimerCallback(TimerTick),
                     null,
-                    5 * 1000,
+                    TimerPeriodSec * 1000,
                     TimerPeriodSec * 1000);
         }
 

@@ -60,9 +60,7 @@ namespace CreoAddin
 
             try
             {
-                // The command name must match MenuButtonListener.UploadCommandName, which repeats
-                // the same string.
-                AddMenu(session, "ElreLinUpload", "C-Infinity Upload", auth);
+                AddMenu(session, MenuButtonListener.UploadCommandName, MenuButtonListener.UploadMenuName, auth);
 
                 ((IpfcActionSource)connection).AddActionListener(termListener);
                 log("step 3");

@@ -31,9 +31,7 @@ namespace CreoAddin.UI
             return "IpfcUICommandActionListener";
         }
 
-        public
-void
-OnCommand()
+        public void OnCommand()
         {
             // The first click only signs in and uploads nothing. A later click performs the
             // upload.
