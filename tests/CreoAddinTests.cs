@@ -13,7 +13,7 @@ namespace Tests
     [Collection("service")]
     public class CreoAddinTests
     {
-        static readonly string AddinDirectory = AppDomain.CurrentDomain.BaseDirectory.Replace("tests/bin", "002_pfcls/bin");
+        static readonly string AddinDirectory = AppDomain.CurrentDomain.BaseDirectory.Replace("tests/bin", "CreoAddin/bin");
         static readonly string LogFile = Path.Combine(AddinDirectory, "addin-log.txt");
         const string Click = "ElreLinUpload";
 
